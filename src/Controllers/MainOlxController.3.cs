@@ -1,0 +1,128 @@
+using System;
+using System.Linq;
+using System.Web;
+using System.Web.Mvc;
+using mvcOlx.Models;
+using System.Web.UI;
+using System.Data.SqlClient;
+using System.Data.Entity;
+using Facebook;
+using System.Net.Mail;
+using HtmlAgilityPack;
+using PagedList;
+
+
+namespace mvcOlx.Controllers
+{
+    public partial class MainOlxController : Controller
+    {
+
+        [AllowAnonymous]
+        public ActionResult Search(int? page, String category, String location, String from_price, String to, String search_ad, String province)
+        {
+            if (Session["loggedIn"] != null)
+            {
+                ViewBag.person = Session["loggedIn"];
+                computeNsaveSimilarity(province,location,category);
+                    
+            }
+            else
+            {
+                ViewBag.person = "Log in to My Account";
+            }
+          
+            CF = false;
+            ViewBag.pro = province;
+            ViewBag.loc = location;
+            ViewBag.cat = category;
+            ViewBag.from = from_price;
+            ViewBag.to = to;
+
+            var cx = new OlxEntities();
+            var ads = (from s in cx.Ads select s);
+            var ground = ads;
+
+            try
+            {
+
+                if (province != "All Provinces" && province != ""&& province != null)
+                {
+                    ViewBag.pro = province;
+                    ground = ground.Where(c => c.Province.ToUpper().Contains((province.ToUpper())));
+
+                }
+
+                if (location != "All Cities" && location != "" && location != null)
+                {
+                    ViewBag.loc = location;
+                    ground = ground.Where(c => c.City.ToUpper().Contains(location.ToUpper()));
+
+                }
+                if (category != "All Categories" && category != "" && category != null)
+                {
+                    ViewBag.cat = category;
+                    ground = ground.Where(c => c.Category.ToUpper().Contains(category.ToUpper()));
+
+                }
+                if (from_price != "" && from_price != null && from_price != "From")
+                {
+                    ViewBag.from = from_price;
+                    int h = Convert.ToInt32(from_price);
+                    ground = ground.Where(c => c.Price >= h);
+
+
+                }
+                if (to != "" && to != null && to != "To")
+                {
+                    ViewBag.to = to;
+                    int h = Convert.ToInt32(to);
+                    ground = ground.Where(c => c.Price < h);
+
+
+                }
+
+                if (search_ad != "" && search_ad != null)
+                {
+                    ground = ground.Where(c => (c.Title.ToUpper().Contains(search_ad.ToUpper())|| c.City.ToUpper().Contains(search_ad.ToUpper())
+                        || c.Category.ToUpper().Contains(search_ad.ToUpper()) || c.Province.ToUpper().Contains(search_ad.ToUpper())
+                        || c.Brand.ToUpper().Contains(search_ad.ToUpper())));
+
+
+                }
+                ground = ground
+                        .OrderByDescending(s => s.AdID);
+                var list = ground.ToList();
+
+
+                if (Session["loggedIn"] != null&&list.Count==0)
+                {
+                    var nf = new not_found();
+                    nf.S_String = search_ad;
+                    nf.Email = Session["loggedIn"].ToString();
+                    cx.not_found.Add(nf);
+                    cx.SaveChanges();
+                }
+
+
+                ViewBag.data = list;
+                if (ads.Count() > 0)
+                {
+                    const int pageSize = 10;
+                    int pageNumber = (page ?? 1);
+                    var asd = new PagedList<Ad>(list, pageNumber, pageSize);
+                    if (Request.IsAjaxRequest())
+                        return PartialView("Partial1", asd);
+                    else
+                        return View("SearchResult", asd);
+                        }
+            }
+
+            catch (Exception e) {
+             String a= e.Message;
+            
+              }
+
+            return PartialView("Partial1", ground);
+        }
+    }
+}

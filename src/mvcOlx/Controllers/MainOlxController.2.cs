@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Web.Mvc;
+using System.Data.SqlClient;
+using mvcOlx.Models;
+using System.Data;
+using PagedList;
+using HtmlAgilityPack;
+using System.Data.Entity;
+
+namespace mvcOlx.Controllers
+{
+    public partial class MainOlxController : Controller
+    {
+        public List<Ad> CollaborativeFiltering()
+        {
+            OlxEntities mod = new OlxEntities();
+            string userEmail = Session["loggedIn"].ToString();
+            var b = mod.Histories.Where(s => s.HistoryEmail == userEmail);
+            List<History> hist = b.ToList().OrderByDescending(s => s.HistoryCount).ToList();
+            List<History> prov = new List<History>();
+            for (int i = 0; i < hist.Count; i++)
+            {
+                if (hist[i].HistoryType == "Punjab" || hist[i].HistoryType == "Sindh" || hist[i].HistoryType == "Balochistan" || hist[i].HistoryType == "Khyberpakhtunkhwa")
+                {
+                    prov.Add(hist[i]);
+                    hist.RemoveAt(i);
+                    i--;
+                }
+            }
+            IQueryable<Ad> all = mod.Ads.Select(s => s);
+            List<Ad> rcmd = new List<Ad>();
+            if (prov.Count != 0)
+            {
+                for (int i = 0; i < prov.Count; i++)
+                {
+                    string s = prov[i].HistoryType.ToUpper();
+                    IQueryable<Ad> pab = all.Where(c => c.Province.ToUpper().Contains(s));
+                    List<Ad> pb = pab.ToList();
+                    for (int j = 0; j < hist.Count; j++)
+                    {
+                        if (hist[j].HistoryType != null)
+                        {
+                            string sb = hist[j].HistoryType.ToString();
+                            string t = sb.ToUpper();
+                            IQueryable<Ad> pakb = pab.Where(c => c.City.ToUpper().Contains(t) || c.Category.ToUpper().Contains(t));
+                            List<Ad> ok = pakb.ToList();
+                            rcmd.AddRange(ok);
+                        }
+
+                    }
+                    if (rcmd.Count == 0)
+                    {
+                        rcmd.AddRange(pb);
+                    }
+                }
+            }
+            else
+            {
+                for (int j = 0; j < hist.Count; j++)
+                {
+                    if (hist[j].HistoryType != null)
+                    {
+                        string t = hist[j].HistoryType.ToUpper();
+                        IQueryable<Ad> pakb = all.Where(c => c.City.ToUpper().Contains(t) || c.Category.ToUpper().Contains(t));
+                        List<Ad> ok = pakb.ToList();
+                        rcmd.AddRange(ok);
+                    }
+                }
+            }
+            int id = -1;
+            for (int i = 0; i < rcmd.Count; i++)
+            {
+                id = rcmd[i].AdID;
+                for (int j = i + 1; j < rcmd.Count; j++)
+                {
+                    if (rcmd[j].AdID == id)
+                    {
+                        rcmd.RemoveAt(j);
+                        j--;
+                    }
+                }
+            }
+            return rcmd;
+        }
+        public ActionResult popup()
+        {
+            OlxEntities mod = new OlxEntities();
+            ViewBag.check = true;
+            if (Session["loggedIn"] != null)
+            {
+                ViewBag.person = Session["loggedIn"];
+                string obj = Session["loggedIn"].ToString();
+                List<not_found> vb = mod.not_found.Where(a => a.Email == obj).ToList();
+                if (vb.Count != 0)
+                {
+                    List<Ad> avail = new List<Ad>();
+                    for (int i = 0; i < vb.Count; i++)
+                    {
+                        IQueryable<Ad> all = mod.Ads.Select(s => s);
+                        string st = vb[i].S_String.ToUpper();
+                        IQueryable<Ad> pab = all.Where(c => c.Title.ToUpper().Contains(st) || c.City.ToUpper().Contains(st) || c.Category.ToUpper().Contains(st) || c.Province.ToUpper().Contains(st) || c.Brand.ToUpper().Contains(st));
+                        if (pab.ToList().Count > 0)
+                        {
+                            mod.not_found.Remove(vb[i]);
+                        }
+                        avail.AddRange(pab.ToList());
+                        
+                    }
+                    if (avail.Count != 0)
+                    {
+                        mod.SaveChanges();
+                        ViewBag.found = avail;
+                        return View("popup");
+                    }
+                    else
+                    {
+                        return View("Home");
+                    }
+
+                }
+            }
+            else
+            {
+                ViewBag.person = "Log in to My Account";
+            }
+            return View("Home");
+        }
+    }
+}

@@ -1,0 +1,268 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Web.Mvc;
+using System.Net;
+using System.IO;
+using System.Data;
+using System.Data.SqlClient;
+using System.Data.Entity;
+using HtmlAgilityPack;
+using System.Net.Mail;
+using PagedList;
+using System.Security.Cryptography;
+using System.Web.Security.AntiXss;
+
+using mvcOlx.Models;
+
+
+namespace mvcOlx.Controllers
+{
+    public partial class MainOlxController : Controller
+    {
+        ////////SEARCH CATEGORIES BY CATEGORIES => BEGIN!!!!
+        [HttpPost, ActionName("SearchCategories")]
+        public ActionResult Categorize(string Category, int? page)   
+        {
+            if (Session["loggedIn"] != null)
+            {
+                ViewBag.person = Session["loggedIn"];
+                /////FOR RECOMMENDATION SYSTEM/////
+                //Start
+                computeNsaveSimilarity("All Provinces", "All Cities", Category);
+                //End
+            }
+            else
+                ViewBag.person = "Log in to My Account";
+
+
+            if (Category != null)
+            {
+                page = 1;
+            }
+
+            ViewBag.cat = Category;
+            OlxEntities data = new OlxEntities();
+            IQueryable<Ad> rows = from s in data.Ads
+                                  select s;
+            IQueryable<Ad> matches = rows.Where(c => c.Category.ToUpper().Contains(Category.ToUpper()));
+            matches = matches.OrderByDescending(s => s.AdID);
+            List<Ad> Newrows = matches.ToList();
+            if (rows.Count() > 0)
+            {
+                ViewBag.data = Newrows;
+                ViewBag.pro = "All Provinces";
+                ViewBag.loc = "All Cities";
+                ViewBag.cat = Category;
+                ViewBag.from = "From";
+                ViewBag.to = "To";
+                int pagesize = 10;
+                int pagenumber = (page ?? 1);
+                var onepageOfRows = new PagedList<Ad>(Newrows, pagenumber, pagesize);
+                return PartialView("SearchResult", onepageOfRows);
+            }
+
+            return View("Home");
+        }
+        ////////SEARCH CATEGORIES BY CATEGORIES => END!!!!
+
+        ///////////////////////////////////////////
+        //////////////Sending mail/////////////////
+        //////////via mail to gmail users//////////
+        ////////////////////////////////////////////
+        public ActionResult Sending(string mailto, string subject, string mailBy, string pswrd, string msjbody)
+        {
+            if (Session["loggedIn"] != null)
+                ViewBag.person = Session["loggedIn"];
+            else
+                ViewBag.person = "Log in to My Account";
+
+            SmtpClient smtp = new SmtpClient();
+            string password = pswrd;
+            try
+            {
+                smtp.UseDefaultCredentials = false;
+                smtp.EnableSsl = true;
+                smtp.DeliveryMethod = SmtpDeliveryMethod.Network;
+                smtp.Host = "smtp.gmail.com";
+                smtp.Port = 587;
+                smtp.Credentials = new System.Net.NetworkCredential(mailBy, password);
+
+                MailMessage m = new MailMessage(mailBy, mailto);
+                m.Subject = subject;
+                m.Body = msjbody;
+                smtp.Send(m);
+            }
+            catch
+            {
+            }
+            return View("Home");
+        }
+
+        ///////////////////////////////////////////
+        //////////////Rating via POST/////////////
+        ///////////////////////////////////////////
+        public ActionResult Rating(string username, string useremailid)
+        {
+            if (Session["loggedIn"] != null)
+                ViewBag.person = Session["loggedIn"];
+            else
+                ViewBag.person = "Log in to My Account";
+
+            ViewBag.receiver = useremailid;
+            return View("Detail");
+        }
+
+        ///////////////////////////////////////////
+        //////////////Data Parsing/////////////
+        ///////////////////////////////////////////
+        public static void Parsing(string website, List<data> list)
+        {
+            try
+            {
+                var webRequest = (HttpWebRequest)WebRequest.Create(website);
+                var webResponse = (HttpWebResponse)webRequest.GetResponse();
+                var stream = new StreamReader(webResponse.GetResponseStream());
+                var content = stream.ReadToEnd();
+                HtmlDocument htmlSnippet = new HtmlDocument();
+                htmlSnippet.LoadHtml(content);
+                List<HtmlNode> nodes = htmlSnippet.DocumentNode.Descendants()
+                    .Where(x => x.Name == "table" && x.Attributes["id"] != null && x.Attributes["id"].Value.Contains("offers_table")).ToList();
+                List<HtmlNode> DocNodes = nodes[0].Descendants("table").ToList();
+
+                foreach (HtmlNode docnode in DocNodes)
+                {
+                    string url = docnode.Descendants("a").ToList()[0].GetAttributeValue("href", null);
+                    string images = docnode.Descendants("img").ToList()[0].GetAttributeValue("src", null);
+                    string description = docnode.Descendants("h3").ToList()[0].InnerText;
+                    string categoryLocation = docnode.Descendants("small").ToList()[0].InnerText;
+                    if (docnode.Descendants("strong").ToList().Count != 0)
+                    {
+                        string currency = docnode.Descendants("strong").ToList()[0].InnerText;
+                        string instock = docnode.Descendants("p").ToList()[2].InnerText; // quantity
+                    }
+                    else
+                    {
+                        string instock = docnode.Descendants("p").ToList()[1].InnerText; // quantity
+                    }
+                    data d = ReadCompleteAd(url, images, categoryLocation);
+                    list.Add(d);      
+                }
+            }
+            catch (Exception e)
+            {
+                string errorMessage = e.Message;
+            }
+        }
+
+        public static data ReadCompleteAd(string url, string im, string categ)
+        {
+            ///////// <------------ GETTING CATEGORY AND SUB-CATEGORY -----------> //////////
+            string category = "";
+            string subcategory = "";
+            bool flag = false;
+            bool flag2 = false;
+            for (var i=0; i < categ.Length;i++)
+            {
+                if (flag == false)
+                {
+                    if (categ[i] == '»')
+                    {
+                        flag = true;
+                        i++;
+                    }
+
+                    else
+                    {
+                        category += categ[i];
+                    }
+                }
+                else
+                {
+                    // Stop collecting after new line.
+                    if((int)categ[i] == 10)
+                    {
+                        flag2 = true;
+                    }
+                    if (flag2 == false)
+                        subcategory += categ[i];
+                }
+            }
+            ///////// <------------ GETTING CATEGORY AND SUB-CATEGORY -----------> //////////
+            
+            
+            var webRequest = (HttpWebRequest)WebRequest.Create(url);
+            var webResponse = (HttpWebResponse)webRequest.GetResponse();
+            var stream = new StreamReader(webResponse.GetResponseStream());
+            var content = stream.ReadToEnd();
+            HtmlDocument htmlSnippet = new HtmlDocument();
+            htmlSnippet.LoadHtml(content);
+            List<HtmlNode> nodes = htmlSnippet.DocumentNode.Descendants()
+                .Where(x => x.Name == "div" && x.Attributes["class"] != null && x.Attributes["class"].Value.Contains("clr offerbody")).ToList();
+            List<HtmlNode> DocNodes = nodes[0].Descendants("div").ToList();
+            string city = DocNodes[2].Descendants("h1").ToList()[0].InnerText;
+
+            string myTitle = DocNodes[2].Descendants("strong").ToList()[0].InnerText;
+            string curency = "", num = "";
+            flag = false;
+            for (int i = 0; i < myTitle.Length; i++) // removing "," from price
+            {
+                if (myTitle[i] == ',')
+                {
+                    flag = true;
+                    i++;
+                }
+
+                if (flag == false)
+                {
+                    num += myTitle[i];
+                }
+
+                else
+                {
+                    curency += myTitle[i];
+                }
+
+            }
+
+            string date = DocNodes[2].Descendants("small").ToList()[0].InnerText;
+            nodes = htmlSnippet.DocumentNode.Descendants()
+                .Where(x => x.Name == "div" && x.Attributes["class"] != null && x.Attributes["class"].Value.Contains("pricelabel tcenter")).ToList();
+
+            string currency;
+            if (nodes[0].Descendants("strong").ToList().Count != 0)
+            {
+                currency = nodes[0].Descendants("strong").ToList()[0].InnerText; // others
+            }
+            else
+            {
+                currency = "";
+            }
+
+            nodes = htmlSnippet.DocumentNode.Descendants()
+                .Where(x => x.Name == "p" && x.Attributes["class"] != null && x.Attributes["class"].Value.Contains("userdetails fleft marginleft15")).ToList();
+            string tp1 = nodes[0].Descendants("span").ToList()[0].InnerText;
+            string tp2 = nodes[0].Descendants("span").ToList()[1].InnerText;
+
+            nodes = htmlSnippet.DocumentNode.Descendants()
+                .Where(x => x.Name == "div" && x.Attributes["class"] != null && x.Attributes["class"].Value.Contains("clr fleft marginleft15 contactitem brkword")).ToList();
+            string by = nodes[0].Descendants("strong").ToList()[0].InnerText;
+
+            nodes = htmlSnippet.DocumentNode.Descendants().Where(x => x.Name == "div" && x.Attributes["id"] != null && x.Attributes["id"].Value.Contains("textContent")).ToList();
+            string textContent = nodes[0].Descendants("p").ToList()[0].InnerText;
+
+            nodes = htmlSnippet.DocumentNode.Descendants().Where(x => x.Name == "div" && x.Attributes["id"] != null && x.Attributes["id"].Value.Contains("offerbottombar")).ToList();
+            string avgpr = nodes[0].Descendants("p").ToList()[0].InnerText;
+
+            nodes = htmlSnippet.DocumentNode.Descendants().Where(x => x.Name == "img").ToList();
+            string img = nodes[4].GetAttributeValue("src", null);
+
+
+            data d = new data(city, im, date, num, curency, subcategory, category, currency, tp1, tp2, textContent, by, avgpr, img);
+            return d;
+        }
+
+    }
+
+}
