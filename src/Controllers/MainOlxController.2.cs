@@ -3,13 +3,9 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using System.Data;
-using hw.Helpers;
 using mvcOlx.Models;
-using System.Data.Entity.Validation;
 using PagedList;
-using mvcOlx.EmailServices;
 using System.Web.UI;
-using System.Data.Entity;
 
 namespace mvcOlx.Controllers
 {

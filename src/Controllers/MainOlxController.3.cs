@@ -5,7 +5,6 @@ using System.Web.Mvc;
 using mvcOlx.Models;
 using System.Web.UI;
 using System.Data.SqlClient;
-using System.Data.Entity;
 using Facebook;
 using System.Net.Mail;
 using HtmlAgilityPack;

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Owin.Security;
 using System.Net.NetworkInformation;
 using System.Web;
 using System.Web.Mvc;
-using System.Data.Entity;
 using PagedList;
 using System.Timers;
 using System.ComponentModel;
@@ -16,7 +14,6 @@ namespace mvcOlx.Controllers
     {
         static bool CF = false;
         static bool chk = false;
-        static string search;
         static bool checking = false;
 
 

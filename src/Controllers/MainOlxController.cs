@@ -6,8 +6,6 @@ using System.Web.Mvc;
 using Facebook;
 using System.Dynamic;
 using mvcOlx.Models;
-using System.Data.Entity;
-using System.Data.Entity.Validation;
 using PagedList;
 using HtmlAgilityPack;
 using System.Web.Script.Serialization;
@@ -142,6 +140,26 @@ namespace mvcOlx.Controllers
                 ViewBag.person = "Log in to My Account";
             }
             return View();
+        }
+
+        // reads the user's friends from Facebook's Graph API into the arrays, as many as they hold
+        public void facebookConnect(string[] id, string[] name, string[] gender)
+        {
+            var client = new FacebookClient(System.Configuration.ConfigurationManager.AppSettings["FacebookAccessToken"]);
+            var friends = (IDictionary<string, object>)client.Get("me/friends?fields=id,name,gender");
+            int i = 0;
+            foreach (IDictionary<string, object> friend in (IEnumerable<object>)friends["data"])
+            {
+                if (i == id.Length)
+                    break;
+                id[i] = friend["id"].ToString();
+                name[i] = friend["name"].ToString();
+                gender[i] = friend["gender"].ToString();
+                i++;
+            }
+            ViewBag.id = id;
+            ViewBag.name = name;
+            ViewBag.gender = gender;
         }
     }
 }

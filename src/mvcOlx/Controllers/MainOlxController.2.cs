@@ -8,7 +8,6 @@ using mvcOlx.Models;
 using System.Data;
 using PagedList;
 using HtmlAgilityPack;
-using System.Data.Entity;
 
 namespace mvcOlx.Controllers
 {
@@ -84,6 +83,22 @@ namespace mvcOlx.Controllers
                 }
             }
             return rcmd;
+        }
+        // counts each real choice of the logged-in user's search in History, which CollaborativeFiltering reads
+        public void computeNsaveSimilarity(string province, string location, string category)
+        {
+            OlxEntities mod = new OlxEntities();
+            string userEmail = Session["loggedIn"].ToString();
+            foreach (string type in new[] { province, location, category })
+            {
+                if (String.IsNullOrEmpty(type) || type == "All Provinces" || type == "All Cities" || type == "All Categories")
+                    continue;
+                History h = mod.Histories.FirstOrDefault(s => s.HistoryEmail == userEmail && s.HistoryType == type);
+                if (h == null)
+                    mod.Histories.Add(h = new History { HistoryEmail = userEmail, HistoryType = type });
+                h.HistoryCount++;
+            }
+            mod.SaveChanges();
         }
         public ActionResult popup()
         {

@@ -3,7 +3,6 @@ using mvcOlx.Models;
 using PagedList;
 using System;
 using System.Collections.Generic;
-using System.Data.Entity;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;

@@ -7,7 +7,6 @@ using System.Net;
 using System.IO;
 using System.Data;
 using System.Data.SqlClient;
-using System.Data.Entity;
 using HtmlAgilityPack;
 using System.Net.Mail;
 using PagedList;

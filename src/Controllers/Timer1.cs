@@ -1,0 +1,18 @@
+using System.Timers;
+
+namespace mvcOlx.Controllers
+{
+    // Started once by Home: scrapes olx.com.pk at once, then once a day.
+    public static class Timer1
+    {
+        static Timer daily;
+
+        public static void run()
+        {
+            MainOlxController.tableAds();
+            daily = new Timer(24 * 60 * 60 * 1000);
+            daily.Elapsed += (sender, e) => MainOlxController.tableAds();
+            daily.Start();
+        }
+    }
+}

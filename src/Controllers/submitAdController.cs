@@ -1,0 +1,16 @@
+using System.Linq;
+using System.Web.Mvc;
+using mvcOlx.Models;
+
+namespace mvcOlx.Controllers
+{
+    public class submitAdController : Controller
+    {
+        public void DeleteAd(int id)
+        {
+            OlxEntities olx = new OlxEntities();
+            olx.Ads.RemoveRange(olx.Ads.Where(a => a.AdID == id));
+            olx.SaveChanges();
+        }
+    }
+}
