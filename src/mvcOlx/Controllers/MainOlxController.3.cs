@@ -45,7 +45,8 @@ namespace mvcOlx.Controllers
             else
                 NextID = 0;
             NextID += 1;
-            string savepath = "E:\\Semester 6\\AI\\Project\\web project v18\\mvcOlx\\mvcOlx\\AdPhotos\\";
+            string savepath = Server.MapPath("~/AdPhotos/");
+            System.IO.Directory.CreateDirectory(savepath);
             TryUpdateModel(adv);
             if (AdPhoto != null)
             {

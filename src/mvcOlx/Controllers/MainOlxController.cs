@@ -22,7 +22,7 @@ namespace mvcOlx.Controllers
             int id1 = Convert.ToInt32(id);
             submitAdController obj = new submitAdController();
             obj.DeleteAd(id1);
-            return View("Profile");
+            return RedirectToAction("Profile");
         }
         public ActionResult Detail(string id)
         {
