@@ -82,10 +82,7 @@ namespace mvcOlx.Controllers
             try
             {
                 smtp.UseDefaultCredentials = false;
-                smtp.EnableSsl = true;
                 smtp.DeliveryMethod = SmtpDeliveryMethod.Network;
-                smtp.Host = "smtp.gmail.com";
-                smtp.Port = 587;
                 smtp.Credentials = new System.Net.NetworkCredential(mailBy, password);
 
                 MailMessage m = new MailMessage(mailBy, mailto);
