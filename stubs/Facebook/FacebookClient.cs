@@ -10,11 +10,9 @@ namespace Facebook
 {
     public class FacebookClient
     {
-        public string AccessToken { get; set; }
-
+        // the stand-in answers every token alike
         public FacebookClient(string accessToken)
         {
-            AccessToken = accessToken;
         }
 
         public object Get(string path)
