@@ -39,7 +39,9 @@ public class AdTests
         Assert.Contains($"value=\"{title}\"", user.Post("Edit", "id", id));
         var edited = user.Ad(newTitle);
         edited["Price"] = "2750";
-        user.Get($"Edit?id={id}&" + string.Join("&", edited.Select(f => f.Key + "=" + Uri.EscapeDataString(f.Value))));
+        string query = $"Edit?id={id}&" + string.Join("&", edited.Select(f => f.Key + "=" + Uri.EscapeDataString(f.Value)));
+        user.Get(query);
+        Browser.User().Get(query.Replace(newTitle, title));
         string detail = user.Get("Detail/" + id);
         Assert.Contains($"<h2>{newTitle}</h2>", detail);
         Assert.Contains("Price: 2750", detail);
@@ -53,6 +55,8 @@ public class AdTests
         string title = Browser.NewWord(), kept = Browser.NewWord();
         user.SubmitAd(user.Ad(title));
         user.SubmitAd(user.Ad(kept));
+        Browser.User().Get("Remove/" + user.AdId(kept));
+        new HttpClient().GetAsync("http://127.0.0.1:8080/submitAd/DeleteAd/" + user.AdId(kept)).Wait();
         string profile = user.Get("Remove/" + user.AdId(title));
         Assert.Contains(kept, profile);
         Assert.DoesNotContain(title, profile);

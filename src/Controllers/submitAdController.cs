@@ -6,6 +6,7 @@ namespace mvcOlx.Controllers
 {
     public class submitAdController : Controller
     {
+        [NonAction]
         public void DeleteAd(int id)
         {
             OlxEntities olx = new OlxEntities();

@@ -88,7 +88,7 @@ namespace mvcOlx.Controllers
             OlxEntities olx2 = new OlxEntities();
 
             int ID = Convert.ToInt32(id);
-            if (ModelState.IsValid && adv.Email != null && adv.City != null && adv.Name != null && adv.Phone != null && adv.Province != null && adv.Title != null && adv.AdDescription != null && adv.Category != null)
+            if (Session["loggedIn"] != null && olx2.Ads.Any(i => i.AdID == ID && i.Email == Session["loggedIn"].ToString()) && ModelState.IsValid && adv.Email != null && adv.City != null && adv.Name != null && adv.Phone != null && adv.Province != null && adv.Title != null && adv.AdDescription != null && adv.Category != null)
             {
                 Ad adtoup = (from i in olx2.Ads where i.AdID == ID select i).First();
                 if (adv.AdImage != null)
