@@ -63,6 +63,7 @@ public class SearchTests
         string category = Browser.NewWord();
         string title = AdIn(category);
         Assert.Contains($">{title}</a>", new Browser().Get($"SearchResult?province=All Provinces&location=All Cities&category={category}&from_price=From&to=To&search_ad="));
+        Assert.Contains($">{title}</a>", new Browser().Get("SearchResult?category=" + category));
     }
 
     [Fact]
@@ -91,6 +92,8 @@ public class SearchTests
         Assert.Contains(from, page);
         Assert.DoesNotContain(below, page);
         Assert.DoesNotContain(to, page);
+        foreach (var action in new[] { "Search", "SearchResult" })
+            Assert.False(new HttpClient().GetAsync($"http://127.0.0.1:8080/MainOlx/{action}?category={category}&from_price=200&to=3,000").Result.IsSuccessStatusCode);
     }
 
     [Fact]
@@ -111,6 +114,7 @@ public class SearchTests
     {
         string word = Browser.NewWord();
         user.Post("SearchAd", "search_ad", word);
+        user.Get("Search?category=" + Browser.NewWord());
         Assert.Contains("action=\"/MainOlx/SearchAd\"", user.Get("popup"));
         string title = AdIn(word);
         Assert.Contains($">{title}</a>", user.Get("popup"));

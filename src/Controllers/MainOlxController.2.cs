@@ -37,20 +37,20 @@ namespace mvcOlx.Controllers
             var allAds = ads;
             try
             {
-                if (province != "All Provinces" && province != "")
+                if (province != "All Provinces" && province != "" && province != null)
                 {
                     ViewBag.pro = province;
                     /* filering ads on the basis of selection province on searching ads interface */
                     ads = ads.Where(c => c.Province.ToUpper().Contains(province.ToUpper()));
 
                 }
-                if (location != "All Cities"&&location!="")
+                if (location != "All Cities"&&location!=""&&location!=null)
                 {
                     ViewBag.loc = location;
                     /* filering ads on the basis of selection city on searching ads interface */
                     ads = ads.Where(c => c.City.ToUpper().Contains(location.ToUpper()));
                 }
-                if (category != "All Categories"&&category!="")
+                if (category != "All Categories"&&category!=""&&category!=null)
                 {
                     ViewBag.cat = category;
                     /* filering ads on the basis of selection category on searching ads interface */
@@ -75,7 +75,7 @@ namespace mvcOlx.Controllers
                 }
                 ads = ads.OrderByDescending(s => s.AdID);
                 var data = ads.ToList();
-                if(Session["loggedIn"]!=null &&data.Count==0)
+                if(Session["loggedIn"]!=null &&data.Count==0&&search_ad!=""&&search_ad!=null)
                 {
                     mvcOlx.Models.not_found nf = new mvcOlx.Models.not_found();
                     nf.S_String = search_ad;
@@ -101,6 +101,7 @@ namespace mvcOlx.Controllers
                 catch(Exception e)
                 {
                     var m = e.Message;
+                    throw;
                 }
             return PartialView("Partial1", ads);
         }/* end of fun. SearchResult */

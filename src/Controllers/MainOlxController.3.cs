@@ -93,7 +93,7 @@ namespace mvcOlx.Controllers
                 var list = ground.ToList();
 
 
-                if (Session["loggedIn"] != null&&list.Count==0)
+                if (Session["loggedIn"] != null&&list.Count==0&&search_ad != "" && search_ad != null)
                 {
                     var nf = new not_found();
                     nf.S_String = search_ad;
@@ -118,6 +118,7 @@ namespace mvcOlx.Controllers
 
             catch (Exception e) {
              String a= e.Message;
+             throw;
             
               }
 
