@@ -8,7 +8,8 @@ public class ScraperTests
     [Fact]
     public void HomeVisitCopiesTheAdsOfOlx()
     {
-        var ad = JsonDocument.Parse(File.ReadAllText(Path.Combine(Browser.Root, "stubs/olx-ads.json"))).RootElement[0];
+        var ads = JsonDocument.Parse(File.ReadAllText(Path.Combine(Browser.Root, "stubs/olx-ads.json"))).RootElement;
+        var ad = ads[0];
         string Field(string name) => ad.GetProperty(name).GetString();
         var browser = new Browser();
         browser.Get("Home");
@@ -21,5 +22,8 @@ public class ScraperTests
             ("AdImage", "image"), ("AdLImage", "large") })
             Assert.Contains($"{property}: {Field(value)}", detail);
         Assert.Contains("Price: 25000", detail);
+        // the last ad's location has no province after its comma
+        string last = ads[ads.GetArrayLength() - 1].GetProperty("title").GetString();
+        Assert.Contains($">{last}</a>", browser.Get("Search?search_ad=" + last));
     }
 }

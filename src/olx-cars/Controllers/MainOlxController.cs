@@ -92,6 +92,7 @@ namespace mvcOlx.Controllers
             }
             catch
             {
+                throw;
             }
             return View("Home");
         }
@@ -121,6 +122,7 @@ namespace mvcOlx.Controllers
                 var webResponse = (HttpWebResponse)webRequest.GetResponse();
                 var stream = new StreamReader(webResponse.GetResponseStream());
                 var content = stream.ReadToEnd();
+                webResponse.Close();
                 HtmlDocument htmlSnippet = new HtmlDocument();
                 htmlSnippet.LoadHtml(content);
                 List<HtmlNode> nodes = htmlSnippet.DocumentNode.Descendants()
@@ -192,6 +194,7 @@ namespace mvcOlx.Controllers
             var webResponse = (HttpWebResponse)webRequest.GetResponse();
             var stream = new StreamReader(webResponse.GetResponseStream());
             var content = stream.ReadToEnd();
+            webResponse.Close();
             HtmlDocument htmlSnippet = new HtmlDocument();
             htmlSnippet.LoadHtml(content);
             List<HtmlNode> nodes = htmlSnippet.DocumentNode.Descendants()
@@ -207,7 +210,7 @@ namespace mvcOlx.Controllers
                 if (myTitle[i] == ',')
                 {
                     flag = true;
-                    i++;
+                    continue;
                 }
 
                 if (flag == false)
