@@ -21,8 +21,8 @@ namespace mvcOlx.Controllers
             }
             int id1 = Convert.ToInt32(id);
             submitAdController obj = new submitAdController();
-            if (Session["loggedIn"] != null && new OlxEntities().Ads.Any(a => a.AdID == id1 && a.Email == Session["loggedIn"].ToString()))
-                obj.DeleteAd(id1);
+            if (Session["loggedIn"] != null)
+                obj.DeleteAd(id1, Session["loggedIn"].ToString());
             return RedirectToAction("Profile");
         }
         public ActionResult Detail(string id)
