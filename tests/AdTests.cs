@@ -56,7 +56,7 @@ public class AdTests
         user.SubmitAd(user.Ad(title));
         user.SubmitAd(user.Ad(kept));
         Browser.User().Get("Remove/" + user.AdId(kept));
-        new HttpClient().GetAsync("http://127.0.0.1:8080/submitAd/DeleteAd/" + user.AdId(kept)).Wait();
+        Assert.True(new Browser().GetFails("/submitAd/DeleteAd/" + user.AdId(kept)));
         string profile = user.Get("Remove/" + user.AdId(title));
         Assert.Contains(kept, profile);
         Assert.DoesNotContain(title, profile);

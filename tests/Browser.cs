@@ -18,8 +18,14 @@ public class Browser
 
     public string Get(string path) => Read(http.GetAsync(path));
 
-    public string Post(string path, params string[] fields) =>
-        Read(http.PostAsync(path, new FormUrlEncodedContent(fields.Chunk(2).Select(f => KeyValuePair.Create(f[0], f[1])))));
+    public string Post(string path, params string[] fields) => Read(http.PostAsync(path, Form(fields)));
+
+    // whether the site answers with an error, as it should to a wrong value or a path that is no action
+    public bool GetFails(string path) => !http.GetAsync(path).Result.IsSuccessStatusCode;
+
+    public bool PostFails(string path, params string[] fields) => !http.PostAsync(path, Form(fields)).Result.IsSuccessStatusCode;
+
+    static FormUrlEncodedContent Form(string[] fields) => new(fields.Chunk(2).Select(f => KeyValuePair.Create(f[0], f[1])));
 
     public byte[] GetBytes(string path) => http.GetByteArrayAsync(path).Result;
 

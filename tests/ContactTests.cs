@@ -21,8 +21,7 @@ public class ContactTests
         Assert.Contains("From: " + buyer.Email, message);
         Assert.Contains("To: " + seller.Email, message);
         Assert.Contains($"Subject: {title} Ad on OLX", message);
-        var mistyped = new FormUrlEncodedContent(new Dictionary<string, string> { ["mailto"] = seller.Email, ["mailBy"] = "buyer.example.pk", ["msjbody"] = body });
-        Assert.False(new HttpClient().PostAsync("http://127.0.0.1:8080/MainOlx/Sending", mistyped).Result.IsSuccessStatusCode);
+        Assert.True(new Browser().PostFails("Sending", "mailto", seller.Email, "mailBy", "buyer.example.pk", "msjbody", body));
     }
 
     [Fact]

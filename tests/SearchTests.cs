@@ -93,7 +93,7 @@ public class SearchTests
         Assert.DoesNotContain(below, page);
         Assert.DoesNotContain(to, page);
         foreach (var action in new[] { "Search", "SearchResult" })
-            Assert.False(new HttpClient().GetAsync($"http://127.0.0.1:8080/MainOlx/{action}?category={category}&from_price=200&to=3,000").Result.IsSuccessStatusCode);
+            Assert.True(new Browser().GetFails($"{action}?category={category}&from_price=200&to=3,000"));
     }
 
     [Fact]
