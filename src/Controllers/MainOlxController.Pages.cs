@@ -81,11 +81,11 @@ namespace mvcOlx.Controllers
             {
                 ViewBag.person = "Log in to My Account";
             }
-            if (!chk)
+            if (!scraperStarted)
             {
-                Thread mainThread = new Thread(Timer1.run);
-                mainThread.Start();
-                chk = true;
+                Thread scraperThread = new Thread(ScraperTimer.run);
+                scraperThread.Start();
+                scraperStarted = true;
             }
             
             return View();

@@ -13,7 +13,7 @@ namespace mvcOlx.Controllers
     public partial class MainOlxController : Controller
     {
         static bool CF = false;
-        static bool chk = false;
+        static bool scraperStarted = false;
         static bool checking = false;
 
 

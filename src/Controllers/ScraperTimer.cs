@@ -3,7 +3,7 @@ using System.Timers;
 namespace mvcOlx.Controllers
 {
     // Started once by Home: scrapes olx.com.pk at once, then once a day.
-    public static class Timer1
+    public static class ScraperTimer
     {
         static Timer daily;
 
