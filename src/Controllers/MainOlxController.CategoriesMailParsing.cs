@@ -179,7 +179,7 @@ namespace mvcOlx.Controllers
                 else
                 {
                     // Stop collecting after new line.
-                    if((int)categ[i] == 10)
+                    if(categ[i] == '\n')
                     {
                         flag2 = true;
                     }
@@ -200,14 +200,14 @@ namespace mvcOlx.Controllers
             List<HtmlNode> nodes = htmlSnippet.DocumentNode.Descendants()
                 .Where(x => x.Name == "div" && x.Attributes["class"] != null && x.Attributes["class"].Value.Contains("clr offerbody")).ToList();
             List<HtmlNode> DocNodes = nodes[0].Descendants("div").ToList();
-            string city = DocNodes[2].Descendants("h1").ToList()[0].InnerText;
+            string title = DocNodes[2].Descendants("h1").ToList()[0].InnerText;
 
-            string myTitle = DocNodes[2].Descendants("strong").ToList()[0].InnerText;
-            string curency = "", num = "";
+            string location = DocNodes[2].Descendants("strong").ToList()[0].InnerText;
+            string province = "", city = "";
             flag = false;
-            for (int i = 0; i < myTitle.Length; i++) // removing "," from price
+            for (int i = 0; i < location.Length; i++) // splitting "city,province"
             {
-                if (myTitle[i] == ',')
+                if (location[i] == ',')
                 {
                     flag = true;
                     continue;
@@ -215,12 +215,12 @@ namespace mvcOlx.Controllers
 
                 if (flag == false)
                 {
-                    num += myTitle[i];
+                    city += location[i];
                 }
 
                 else
                 {
-                    curency += myTitle[i];
+                    province += location[i];
                 }
 
             }
@@ -229,37 +229,36 @@ namespace mvcOlx.Controllers
             nodes = htmlSnippet.DocumentNode.Descendants()
                 .Where(x => x.Name == "div" && x.Attributes["class"] != null && x.Attributes["class"].Value.Contains("pricelabel tcenter")).ToList();
 
-            string currency;
+            string price;
             if (nodes[0].Descendants("strong").ToList().Count != 0)
             {
-                currency = nodes[0].Descendants("strong").ToList()[0].InnerText; // others
+                price = nodes[0].Descendants("strong").ToList()[0].InnerText; // others
             }
             else
             {
-                currency = "";
+                price = "";
             }
 
             nodes = htmlSnippet.DocumentNode.Descendants()
                 .Where(x => x.Name == "p" && x.Attributes["class"] != null && x.Attributes["class"].Value.Contains("userdetails fleft marginleft15")).ToList();
-            string tp1 = nodes[0].Descendants("span").ToList()[0].InnerText;
-            string tp2 = nodes[0].Descendants("span").ToList()[1].InnerText;
+            string name = nodes[0].Descendants("span").ToList()[0].InnerText;
+            string status = nodes[0].Descendants("span").ToList()[1].InnerText;
 
             nodes = htmlSnippet.DocumentNode.Descendants()
                 .Where(x => x.Name == "div" && x.Attributes["class"] != null && x.Attributes["class"].Value.Contains("clr fleft marginleft15 contactitem brkword")).ToList();
-            string by = nodes[0].Descendants("strong").ToList()[0].InnerText;
+            string number = nodes[0].Descendants("strong").ToList()[0].InnerText;
 
             nodes = htmlSnippet.DocumentNode.Descendants().Where(x => x.Name == "div" && x.Attributes["id"] != null && x.Attributes["id"].Value.Contains("textContent")).ToList();
             string textContent = nodes[0].Descendants("p").ToList()[0].InnerText;
 
             nodes = htmlSnippet.DocumentNode.Descendants().Where(x => x.Name == "div" && x.Attributes["id"] != null && x.Attributes["id"].Value.Contains("offerbottombar")).ToList();
-            string avgpr = nodes[0].Descendants("p").ToList()[0].InnerText;
+            string note = nodes[0].Descendants("p").ToList()[0].InnerText;
 
             nodes = htmlSnippet.DocumentNode.Descendants().Where(x => x.Name == "img").ToList();
             string img = nodes[4].GetAttributeValue("src", null);
 
 
-            data d = new data(city, im, date, num, curency, subcategory, category, currency, tp1, tp2, textContent, by, avgpr, img);
-            return d;
+            return new data(title, im, date, city, province, subcategory, category, price, name, status, textContent, number, note, img);
         }
 
     }
