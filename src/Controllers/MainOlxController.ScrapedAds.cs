@@ -50,7 +50,7 @@ namespace mvcOlx.Controllers
                     add.P_Status = item.getStatus();
                     add.Phone = item.getNumber();
 
-                    var s = item.getprice();
+                    var s = item.getPrice();
                     var a = "";
                     var str = "";
                     if (s != "")
@@ -168,7 +168,7 @@ namespace mvcOlx.Controllers
             {
                 return title;
             }
-            public string getprice()
+            public string getPrice()
             {
                 return price;
             }
@@ -225,19 +225,19 @@ namespace mvcOlx.Controllers
             {
                 name = n;
             }
-            public void getDescription(string d)
+            public void setDescription(string d)
             {
                 description = d;
             }
-            public void getNumber(string n)
+            public void setNumber(string n)
             {
                 number = n;
             }
-            public void getStatus(string s)
+            public void setStatus(string s)
             {
                 status = s;
             }
-            public void getNote(string n)
+            public void setNote(string n)
             {
                 note = n;
             }
