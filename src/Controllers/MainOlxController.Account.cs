@@ -21,7 +21,6 @@ namespace mvcOlx.Controllers
         {
             OlxEntities dc = new OlxEntities();
             List<person> check = dc.people.Where(a => a.Email == obj.Email).ToList();
-            List<person> check1 = dc.people.Where(a => a.Email == obj.Email && a.Pass == obj.Pass).ToList();
 
             ViewBag.check = false;
 
@@ -48,17 +47,17 @@ namespace mvcOlx.Controllers
                         List<Ad> found = new List<Ad>();
                         for (int j=0; j<f.Count; j++)
                         {
-                            var queryLondon = from s in dc.Ads
+                            var ads = from s in dc.Ads
                                               select s;
 
                             var item = f[j].S_String.ToUpper();
 
-                            var queryLondon1 = queryLondon.Where(c => (c.Title.ToUpper().Contains(item) ||
+                            var matches = ads.Where(c => (c.Title.ToUpper().Contains(item) ||
                                          c.City.ToUpper().Contains(item) ||
                                          c.Category.ToUpper().Contains(item) ||
                                          c.Province.ToUpper().Contains(item) ||
                                          c.Brand.ToUpper().Contains(item)));
-                            found.AddRange(queryLondon1.ToList());
+                            found.AddRange(matches.ToList());
                         }
 
                         if (found.Count != 0)

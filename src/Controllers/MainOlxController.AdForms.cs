@@ -85,12 +85,12 @@ namespace mvcOlx.Controllers
             {
                 ViewBag.person = "Log in to My Account";
             }
-            OlxEntities olx2 = new OlxEntities();
+            OlxEntities olx = new OlxEntities();
 
             int ID = Convert.ToInt32(id);
-            if (Session["loggedIn"] != null && olx2.Ads.Any(i => i.AdID == ID && i.Email == Session["loggedIn"].ToString()) && ModelState.IsValid && adv.Email != null && adv.City != null && adv.Name != null && adv.Phone != null && adv.Province != null && adv.Title != null && adv.AdDescription != null && adv.Category != null)
+            if (Session["loggedIn"] != null && olx.Ads.Any(i => i.AdID == ID && i.Email == Session["loggedIn"].ToString()) && ModelState.IsValid && adv.Email != null && adv.City != null && adv.Name != null && adv.Phone != null && adv.Province != null && adv.Title != null && adv.AdDescription != null && adv.Category != null)
             {
-                Ad adtoup = (from i in olx2.Ads where i.AdID == ID select i).First();
+                Ad adtoup = (from i in olx.Ads where i.AdID == ID select i).First();
                 if (adv.AdImage != null)
                 {
                     adtoup.AdImage = adv.AdImage;
@@ -105,7 +105,7 @@ namespace mvcOlx.Controllers
                 adtoup.Province = adv.Province;
                 adtoup.Title = adv.Title;
                 adtoup.AdDescription = adv.AdDescription;
-                olx2.SaveChanges();
+                olx.SaveChanges();
             }
             return RedirectToAction("Profile");
         }

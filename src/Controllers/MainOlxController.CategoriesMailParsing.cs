@@ -42,8 +42,8 @@ namespace mvcOlx.Controllers
             }
 
             ViewBag.cat = Category;
-            OlxEntities data = new OlxEntities();
-            IQueryable<Ad> rows = from s in data.Ads
+            OlxEntities db = new OlxEntities();
+            IQueryable<Ad> rows = from s in db.Ads
                                   select s;
             IQueryable<Ad> matches = rows.Where(c => c.Category.ToUpper().Contains(Category.ToUpper()));
             matches = matches.OrderByDescending(s => s.AdID);

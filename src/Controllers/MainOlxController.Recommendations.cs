@@ -17,8 +17,7 @@ namespace mvcOlx.Controllers
         {
             OlxEntities mod = new OlxEntities();
             string userEmail = Session["loggedIn"].ToString();
-            var b = mod.Histories.Where(s => s.HistoryEmail == userEmail);
-            List<History> hist = b.ToList().OrderByDescending(s => s.HistoryCount).ToList();
+            List<History> hist = mod.Histories.Where(s => s.HistoryEmail == userEmail).ToList().OrderByDescending(s => s.HistoryCount).ToList();
             List<History> prov = new List<History>();
             for (int i = 0; i < hist.Count; i++)
             {
@@ -36,23 +35,21 @@ namespace mvcOlx.Controllers
                 for (int i = 0; i < prov.Count; i++)
                 {
                     string s = prov[i].HistoryType.ToUpper();
-                    IQueryable<Ad> pab = all.Where(c => c.Province.ToUpper().Contains(s));
-                    List<Ad> pb = pab.ToList();
+                    IQueryable<Ad> provinceAds = all.Where(c => c.Province.ToUpper().Contains(s));
+                    List<Ad> provinceAdList = provinceAds.ToList();
                     for (int j = 0; j < hist.Count; j++)
                     {
                         if (hist[j].HistoryType != null)
                         {
-                            string sb = hist[j].HistoryType.ToString();
-                            string t = sb.ToUpper();
-                            IQueryable<Ad> pakb = pab.Where(c => c.City.ToUpper().Contains(t) || c.Category.ToUpper().Contains(t));
-                            List<Ad> ok = pakb.ToList();
-                            rcmd.AddRange(ok);
+                            string t = hist[j].HistoryType.ToUpper();
+                            IQueryable<Ad> matches = provinceAds.Where(c => c.City.ToUpper().Contains(t) || c.Category.ToUpper().Contains(t));
+                            rcmd.AddRange(matches.ToList());
                         }
 
                     }
                     if (rcmd.Count == 0)
                     {
-                        rcmd.AddRange(pb);
+                        rcmd.AddRange(provinceAdList);
                     }
                 }
             }
@@ -63,9 +60,8 @@ namespace mvcOlx.Controllers
                     if (hist[j].HistoryType != null)
                     {
                         string t = hist[j].HistoryType.ToUpper();
-                        IQueryable<Ad> pakb = all.Where(c => c.City.ToUpper().Contains(t) || c.Category.ToUpper().Contains(t));
-                        List<Ad> ok = pakb.ToList();
-                        rcmd.AddRange(ok);
+                        IQueryable<Ad> matches = all.Where(c => c.City.ToUpper().Contains(t) || c.Category.ToUpper().Contains(t));
+                        rcmd.AddRange(matches.ToList());
                     }
                 }
             }
@@ -107,21 +103,21 @@ namespace mvcOlx.Controllers
             if (Session["loggedIn"] != null)
             {
                 ViewBag.person = Session["loggedIn"];
-                string obj = Session["loggedIn"].ToString();
-                List<not_found> vb = mod.not_found.Where(a => a.Email == obj).ToList();
-                if (vb.Count != 0)
+                string userEmail = Session["loggedIn"].ToString();
+                List<not_found> searches = mod.not_found.Where(a => a.Email == userEmail).ToList();
+                if (searches.Count != 0)
                 {
                     List<Ad> avail = new List<Ad>();
-                    for (int i = 0; i < vb.Count; i++)
+                    for (int i = 0; i < searches.Count; i++)
                     {
                         IQueryable<Ad> all = mod.Ads.Select(s => s);
-                        string st = vb[i].S_String.ToUpper();
-                        IQueryable<Ad> pab = all.Where(c => c.Title.ToUpper().Contains(st) || c.City.ToUpper().Contains(st) || c.Category.ToUpper().Contains(st) || c.Province.ToUpper().Contains(st) || c.Brand.ToUpper().Contains(st));
-                        if (pab.ToList().Count > 0)
+                        string st = searches[i].S_String.ToUpper();
+                        IQueryable<Ad> matches = all.Where(c => c.Title.ToUpper().Contains(st) || c.City.ToUpper().Contains(st) || c.Category.ToUpper().Contains(st) || c.Province.ToUpper().Contains(st) || c.Brand.ToUpper().Contains(st));
+                        if (matches.ToList().Count > 0)
                         {
-                            mod.not_found.Remove(vb[i]);
+                            mod.not_found.Remove(searches[i]);
                         }
-                        avail.AddRange(pab.ToList());
+                        avail.AddRange(matches.ToList());
                         
                     }
                     if (avail.Count != 0)

@@ -39,7 +39,7 @@ namespace mvcOlx.Controllers
 
             var cx = new OlxEntities();
             var ads = (from s in cx.Ads select s);
-            var ground = ads;
+            var results = ads;
 
             try
             {
@@ -47,50 +47,50 @@ namespace mvcOlx.Controllers
                 if (province != "All Provinces" && province != ""&& province != null)
                 {
                     ViewBag.pro = province;
-                    ground = ground.Where(c => c.Province.ToUpper().Contains((province.ToUpper())));
+                    results = results.Where(c => c.Province.ToUpper().Contains((province.ToUpper())));
 
                 }
 
                 if (location != "All Cities" && location != "" && location != null)
                 {
                     ViewBag.loc = location;
-                    ground = ground.Where(c => c.City.ToUpper().Contains(location.ToUpper()));
+                    results = results.Where(c => c.City.ToUpper().Contains(location.ToUpper()));
 
                 }
                 if (category != "All Categories" && category != "" && category != null)
                 {
                     ViewBag.cat = category;
-                    ground = ground.Where(c => c.Category.ToUpper().Contains(category.ToUpper()));
+                    results = results.Where(c => c.Category.ToUpper().Contains(category.ToUpper()));
 
                 }
                 if (from_price != "" && from_price != null && from_price != "From")
                 {
                     ViewBag.from = from_price;
-                    int h = Convert.ToInt32(from_price);
-                    ground = ground.Where(c => c.Price >= h);
+                    int from_p = Convert.ToInt32(from_price);
+                    results = results.Where(c => c.Price >= from_p);
 
 
                 }
                 if (to != "" && to != null && to != "To")
                 {
                     ViewBag.to = to;
-                    int h = Convert.ToInt32(to);
-                    ground = ground.Where(c => c.Price < h);
+                    int to_p = Convert.ToInt32(to);
+                    results = results.Where(c => c.Price < to_p);
 
 
                 }
 
                 if (search_ad != "" && search_ad != null)
                 {
-                    ground = ground.Where(c => (c.Title.ToUpper().Contains(search_ad.ToUpper())|| c.City.ToUpper().Contains(search_ad.ToUpper())
+                    results = results.Where(c => (c.Title.ToUpper().Contains(search_ad.ToUpper())|| c.City.ToUpper().Contains(search_ad.ToUpper())
                         || c.Category.ToUpper().Contains(search_ad.ToUpper()) || c.Province.ToUpper().Contains(search_ad.ToUpper())
                         || c.Brand.ToUpper().Contains(search_ad.ToUpper())));
 
 
                 }
-                ground = ground
+                results = results
                         .OrderByDescending(s => s.AdID);
-                var list = ground.ToList();
+                var list = results.ToList();
 
 
                 if (Session["loggedIn"] != null&&list.Count==0&&search_ad != "" && search_ad != null)
@@ -108,11 +108,11 @@ namespace mvcOlx.Controllers
                 {
                     const int pageSize = 10;
                     int pageNumber = (page ?? 1);
-                    var asd = new PagedList<Ad>(list, pageNumber, pageSize);
+                    var onePageOfAds = new PagedList<Ad>(list, pageNumber, pageSize);
                     if (Request.IsAjaxRequest())
-                        return PartialView("Partial1", asd);
+                        return PartialView("Partial1", onePageOfAds);
                     else
-                        return View("SearchResult", asd);
+                        return View("SearchResult", onePageOfAds);
                         }
             }
 
@@ -122,7 +122,7 @@ namespace mvcOlx.Controllers
             
               }
 
-            return PartialView("Partial1", ground);
+            return PartialView("Partial1", results);
         }
     }
 }
