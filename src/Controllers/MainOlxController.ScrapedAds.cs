@@ -50,7 +50,7 @@ namespace mvcOlx.Controllers
                     add.P_Status = item.getStatus();
                     add.Phone = item.getNumber();
 
-                    var s = item.getPrice();
+                    var s = item.getprice();
                     var a = "";
                     var str = "";
                     if (s != "")
@@ -168,7 +168,7 @@ namespace mvcOlx.Controllers
             {
                 return title;
             }
-            public string getPrice()
+            public string getprice()
             {
                 return price;
             }
