@@ -68,9 +68,8 @@ namespace mvcOlx.Controllers
                     return View("Home");
                 }
             }
-            catch (Exception ee)
+            catch (Exception)
             {
-                String s = ee.Message;
             }
             return View();
         }

@@ -7,11 +7,11 @@ using System.Web.Mvc;
 
 namespace mvcOlx.Controllers
 {
-    public partial class MainOlxController : System.Web.Mvc.Controller
+    public partial class MainOlxController : Controller
     {
-        public System.Web.Mvc.ActionResult Remove(string id)
+        public ActionResult Remove(string id)
         {
-            if ((Session["loggedIn"] != null) == true)
+            if (Session["loggedIn"] != null)
             {
                 ViewBag.person = Session["loggedIn"];
             }
@@ -27,7 +27,7 @@ namespace mvcOlx.Controllers
         }
         public ActionResult Detail(string id)
         {
-            if ((Session["loggedIn"] != null) == true)
+            if (Session["loggedIn"] != null)
             {
                 ViewBag.person = Session["loggedIn"];
             }
@@ -39,7 +39,7 @@ namespace mvcOlx.Controllers
             int id1 = Convert.ToInt32(id);
             var results = from r in obj.Ads where r.AdID == id1 select r;
 
-            List<Ad> detail = results.ToList<Ad>();
+            List<Ad> detail = results.ToList();
             ViewBag.detail = detail;
 
             return View();
@@ -48,7 +48,7 @@ namespace mvcOlx.Controllers
         [HttpPost]
         public ActionResult Edit(string id)
         {
-            if ((Session["loggedIn"] != null) == true)
+            if (Session["loggedIn"] != null)
             {
                 ViewBag.person = Session["loggedIn"];
             }
@@ -61,7 +61,7 @@ namespace mvcOlx.Controllers
             int id1 = Convert.ToInt32(id);
             var results = from r in obj.Ads where r.AdID == id1 select r;
 
-            List<Ad> advDetail = results.ToList<Ad>();
+            List<Ad> advDetail = results.ToList();
             ViewBag.advDetail = advDetail;
 
             return View();
@@ -69,7 +69,7 @@ namespace mvcOlx.Controllers
         [HttpPost]
         public ActionResult Home(Ad obj)
         {
-            if ((Session["loggedIn"] != null) == true)
+            if (Session["loggedIn"] != null)
             {
                 ViewBag.person = Session["loggedIn"];
             }
@@ -79,7 +79,7 @@ namespace mvcOlx.Controllers
             }
             OlxEntities ob = new OlxEntities();
 
-            List<Ad> ad = ((from a in ob.Ads where (a.Category.ToUpper().Contains(obj.Category.ToUpper())) orderby a.AdID descending select a).ToList<Ad>());
+            List<Ad> ad = (from a in ob.Ads where (a.Category.ToUpper().Contains(obj.Category.ToUpper())) orderby a.AdID descending select a).ToList();
 
             if (ad.Count > 0)
             {

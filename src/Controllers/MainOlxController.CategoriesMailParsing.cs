@@ -78,12 +78,11 @@ namespace mvcOlx.Controllers
                 ViewBag.person = "Log in to My Account";
 
             SmtpClient smtp = new SmtpClient();
-            string password = pswrd;
             try
             {
                 smtp.UseDefaultCredentials = false;
                 smtp.DeliveryMethod = SmtpDeliveryMethod.Network;
-                smtp.Credentials = new System.Net.NetworkCredential(mailBy, password);
+                smtp.Credentials = new System.Net.NetworkCredential(mailBy, pswrd);
 
                 MailMessage m = new MailMessage(mailBy, mailto);
                 m.Subject = subject;
@@ -148,9 +147,8 @@ namespace mvcOlx.Controllers
                     list.Add(d);      
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string errorMessage = e.Message;
             }
         }
 

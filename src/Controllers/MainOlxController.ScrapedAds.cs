@@ -7,6 +7,7 @@ using System.Web.Mvc;
 using PagedList;
 using System.Timers;
 using System.ComponentModel;
+using mvcOlx.Models;
 
 namespace mvcOlx.Controllers
 {
@@ -22,20 +23,19 @@ namespace mvcOlx.Controllers
         //ASSIGNING ADS TO DATABASE
         public static void tableAds()
         {
-            int i = 1;
             List<data> ad = new List<data>();
             //For loop is used to iterate all the pages containing 
-            for (; i < 10; i++)
+            for (int i = 1; i < 10; i++)
             {
                 string temp = "http://olx.com.pk/all-results/?search%5Bdescription%5D=1&page=" + i;
                 Parsing(temp, ad);//Function call to the parsing method
             }
 
-            var context = new mvcOlx.Models.OlxEntities();
+            var context = new OlxEntities();
             {
                 foreach (var item in ad)
                 {
-                    var add = new mvcOlx.Models.Ad();
+                    var add = new Ad();
 
 
                     //*************ASSIGNING VARIABLES*************
@@ -87,17 +87,16 @@ namespace mvcOlx.Controllers
             {
                 context.SaveChanges();
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                e.Message.ToString();
             }
 
 
         }
 
-        public List<mvcOlx.Models.Ad> Websearch(string str)
+        public List<Ad> Websearch(string str)
         {
-            mvcOlx.Models.OlxEntities db = new mvcOlx.Models.OlxEntities();
+            OlxEntities db = new OlxEntities();
             var result = from s in db.Ads
                          select s;
             if (!String.IsNullOrEmpty(str))

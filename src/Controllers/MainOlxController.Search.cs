@@ -116,8 +116,7 @@ namespace mvcOlx.Controllers
                         }
             }
 
-            catch (Exception e) {
-             String a= e.Message;
+            catch (Exception) {
              throw;
             
               }

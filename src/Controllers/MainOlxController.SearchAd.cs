@@ -33,9 +33,9 @@ namespace mvcOlx.Controllers
                 CF = false;
 
                 var find_res = from s in context.Ads select s;
-                find_res = find_res.Where(c => c.Title.ToUpper().Contains(search_ad.ToUpper()) == true
-                    || c.City.ToUpper().Contains(search_ad.ToUpper()) == true
-                    || c.Category.ToUpper().Contains(search_ad.ToUpper()) == true);
+                find_res = find_res.Where(c => c.Title.ToUpper().Contains(search_ad.ToUpper())
+                    || c.City.ToUpper().Contains(search_ad.ToUpper())
+                    || c.Category.ToUpper().Contains(search_ad.ToUpper()));
                 find_res = find_res.OrderByDescending(s => s.AdID);
                 var result = find_res.ToList();
 

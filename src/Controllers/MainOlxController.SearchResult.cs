@@ -77,7 +77,7 @@ namespace mvcOlx.Controllers
                 var data = ads.ToList();
                 if(Session["loggedIn"]!=null &&data.Count==0&&search_ad!=""&&search_ad!=null)
                 {
-                    mvcOlx.Models.not_found nf = new mvcOlx.Models.not_found();
+                    not_found nf = new not_found();
                     nf.S_String = search_ad;
                     nf.Email = Session["loggedIn"].ToString();
                     db.not_found.Add(nf);
@@ -98,9 +98,8 @@ namespace mvcOlx.Controllers
                 }
                 
             }
-                catch(Exception e)
+                catch(Exception)
                 {
-                    var m = e.Message;
                     throw;
                 }
             return PartialView("Partial1", ads);
