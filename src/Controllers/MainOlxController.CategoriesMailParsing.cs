@@ -78,21 +78,14 @@ namespace mvcOlx.Controllers
                 ViewBag.person = "Log in to My Account";
 
             SmtpClient smtp = new SmtpClient();
-            try
-            {
-                smtp.UseDefaultCredentials = false;
-                smtp.DeliveryMethod = SmtpDeliveryMethod.Network;
-                smtp.Credentials = new System.Net.NetworkCredential(mailBy, pswrd);
+            smtp.UseDefaultCredentials = false;
+            smtp.DeliveryMethod = SmtpDeliveryMethod.Network;
+            smtp.Credentials = new System.Net.NetworkCredential(mailBy, pswrd);
 
-                MailMessage m = new MailMessage(mailBy, mailto);
-                m.Subject = subject;
-                m.Body = msjbody;
-                smtp.Send(m);
-            }
-            catch
-            {
-                throw;
-            }
+            MailMessage m = new MailMessage(mailBy, mailto);
+            m.Subject = subject;
+            m.Body = msjbody;
+            smtp.Send(m);
             return View("Home");
         }
 
